@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.Odbc;
 using System.Drawing;
 using System.Drawing.Printing;
+using PrintDoc = System.Drawing.Printing.PrintDocument;
 
 namespace POS {	
 /*	---------- Data Source ------------	*/
@@ -291,7 +292,7 @@ namespace POS {
 	public class PrintReceipt
 	{
 		Utility u = new Utility();
-		PrintDocument prntDocument = new PrintDocument();
+		PrintDoc prntDocument = new PrintDoc();
 		string[] header = null;
 		string invoice = string.Empty;
 		string date = string.Empty;
@@ -314,7 +315,7 @@ namespace POS {
 		{
 		}
 		
-		public PrintDocument PrntReceipt(string[] head, string invoice, string date, DataTable item, double cash, string[] foot, int returnedInvoice)
+		public PrintDoc PrntReceipt(string[] head, string invoice, string date, DataTable item, double cash, string[] foot, int returnedInvoice)
 		{
 			header = head;
 			this.invoice = invoice;
@@ -795,11 +796,35 @@ namespace POS {
 		
 		public bool CreateTable()
 		{
+			string[] tables = {
+				"Vendor(id SERIAL PRIMARY KEY, code VARCHAR(255), name VARCHAR(255), contactInfo VARCHAR(255))",
+				"Item(id SERIAL PRIMARY KEY, vendorId INTEGER, code VARCHAR(255), name VARCHAR(255), qoh FLOAT DEFAULT 0)",
+				"ItemValue(id SERIAL PRIMARY KEY, itemId INTEGER, purchase FLOAT, selling FLOAT, personId INTEGER, dateValued DATE, currentValue BOOLEAN)",
+				"Discount(id SERIAL PRIMARY KEY, description VARCHAR(255), amount FLOAT)",
+				"Transaction(id SERIAL PRIMARY KEY, empId INTEGER, customerId INTEGER, payment FLOAT, transactionDate TIMESTAMP, currentId INTEGER DEFAULT 0)",
+				"TransactionItem(id SERIAL PRIMARY KEY, transactionId INTEGER, itemId INTEGER, price FLOAT, qty FLOAT, totalAmount FLOAT, discount FLOAT, netAmount FLOAT)",
+				"Person(id SERIAL PRIMARY KEY, type INTEGER, code VARCHAR(255), lastname VARCHAR(255), firstname VARCHAR(255), middlename VARCHAR(255), nickname VARCHAR(255), birthDate DATE, address VARCHAR(255), email VARCHAR(255), telephone VARCHAR(255), mobile VARCHAR(255))",
+				"ResetInventory(id SERIAL PRIMARY KEY, empId INTEGER, itemId INTEGER, prevQuantity FLOAT, currQuantity FLOAT, reason VARCHAR(255), dateChanged TIMESTAMP)",
+				"Tax(id SERIAL PRIMARY KEY, description VARCHAR(255), rate FLOAT, isPercent BOOLEAN, active BOOLEAN DEFAULT false)",
+				"PurchaseOrder(id SERIAL PRIMARY KEY, empId INTEGER, vendorId INTEGER, poDate DATE, delivered BOOLEAN DEFAULT false)",
+				"PurchaseOrderItem(id SERIAL PRIMARY KEY, poId INTEGER, itemId INTEGER, qty FLOAT)",
+				"Delivery(id SERIAL PRIMARY KEY, empId INTEGER, poId INTEGER, dateDelivered DATE)",
+				"DeliveryItem(id SERIAL PRIMARY KEY, deliveryId INTEGER, itemId INTEGER, qty FLOAT)",
+				"Timekeeping(id SERIAL PRIMARY KEY, employeeId INTEGER, login TIME, loginDate DATE, logout TIME, logoutDate DATE, isLogin BOOLEAN)"
+			};
+			foreach(string table in tables)
+			{
+				// The driver reports no rows for CREATE, so ExecSQL answers false even when it succeeds.
+				query = "CREATE TABLE IF NOT EXISTS "+table;
+				datasource.ExecSQL(query);
+			}
 			return true;
 		}
 		
 		public bool CreateProcedure()
 		{
+			// The queries call Access's DateValue on 'MM/dd/yyyy' text; the server gets its own.
+			query = "CREATE OR REPLACE FUNCTION DateValue(text) RETURNS DATE AS 'SELECT to_date($1, ''MM/DD/YYYY'')' LANGUAGE SQL IMMUTABLE";
 			return datasource.ExecSQL(query);
 		}
 		

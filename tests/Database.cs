@@ -1,0 +1,62 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using Xunit.Sdk;
+
+/// <summary>
+/// One database for the tests, opened and set up the way a caller does it.
+/// </summary>
+public class Database
+{
+	public readonly POS.POS Pos = new POS.POS("pos.mdb");
+
+	public Database()
+	{
+		Pos.CreateTable();
+		Pos.CreateProcedure();
+	}
+
+	public int LastId(string table)
+	{
+		return Convert.ToInt32(Pos.Datasource.ExecScalar("SELECT MAX(id) FROM " + table));
+	}
+
+	public static DataTable Rows(params object[][] rows)
+	{
+		DataTable table = new DataTable();
+		for(int i = 0; i < rows[0].Length; i++) table.Columns.Add();
+		foreach(object[] row in rows) table.Rows.Add(row);
+		return table;
+	}
+}
+
+[CollectionDefinition("database")]
+public class DatabaseCollection : ICollectionFixture<Database> {}
+
+/// <summary>
+/// Closes every message box that a test's call opens, so that none waits for a person, and
+/// counts them in Shown.
+/// </summary>
+public class CloseMessageBoxes : BeforeAfterTestAttribute
+{
+	[ThreadStatic] public static int Shown;
+	[ThreadStatic] static Timer timer;
+
+	public override void Before(MethodInfo test)
+	{
+		Shown = 0;
+		timer = new Timer { Interval = 200 };
+		timer.Tick += delegate {
+			foreach(Form form in Application.OpenForms.Cast<Form>().ToList()) { form.Close(); Shown++; }
+		};
+		timer.Start();
+	}
+
+	public override void After(MethodInfo test)
+	{
+		timer.Dispose();
+	}
+}
