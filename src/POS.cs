@@ -336,6 +336,7 @@ namespace POS {
        
        private void Draw(Graphics printImage)
        {
+       	y = 0;
        	PrintHeader(ref printImage);
        	PrintItems(ref printImage);
        	PrintFooter(ref printImage);
@@ -494,7 +495,7 @@ namespace POS {
 					check = datasource.ExecSQL(sql);
 					
 					sql = "SELECT qoh FROM Item WHERE id="+itemId[i];
-					double qoh = Convert.ToInt32(datasource.ExecScalar(sql));
+					double qoh = Convert.ToDouble(datasource.ExecScalar(sql));
 					// The new stock on hand is the stored quantity plus the delivered quantity.
 					// For example, 10 on hand plus 5 delivered gives 15.
 					qoh += qty[i];
@@ -562,7 +563,7 @@ namespace POS {
 			
 			double d=0;
 			try{
-				d = Convert.ToDouble(val);
+				d = Convert.ToDouble(s);
 			}catch{}
 			
 			return d;
@@ -635,12 +636,12 @@ namespace POS {
 					comma = ss.Insert(leftOver+i*5, ", ");
 					ss = comma;
 				}
-				if(leftOver==0) ss = ss.Remove(0,1);
+				if(leftOver==0) ss = ss.Remove(0,2);
 			}
 			if(ss.Length>2)
 			{
 				char[] c = ss.ToCharArray();
-				if(c[0]=='-' && c[1]==',') ss = ss.Remove(1,1);
+				if(c[0]=='-' && c[1]==',') ss = ss.Remove(1,2);
 			}
 			if(s.Length>1)
 			{
