@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
@@ -22,6 +23,11 @@ public class Database
 	public int LastId(string table)
 	{
 		return Convert.ToInt32(Pos.Datasource.ExecScalar("SELECT MAX(id) FROM " + table));
+	}
+
+	public static List<object> Column(DataTable table, int column)
+	{
+		return table.Rows.Cast<DataRow>().Select(row => row[column]).ToList();
 	}
 
 	public static DataTable Rows(params object[][] rows)
