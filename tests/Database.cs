@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using POS;
 using Xunit;
 using Xunit.Sdk;
 
@@ -23,6 +24,25 @@ public class Database
 	public int LastId(string table)
 	{
 		return Convert.ToInt32(Pos.Datasource.ExecScalar("SELECT MAX(id) FROM " + table));
+	}
+
+	public int NewVendor(string name)
+	{
+		Datasource data = Pos.Datasource;
+		new Vendor(ref data).NewVendor(name.Substring(0, 3), name, "", 0);
+		return LastId("Vendor");
+	}
+
+	public int NewItem(int vendorId, string name)
+	{
+		new Item(Pos.Datasource).NewItem(vendorId, name.Substring(0, 3), name);
+		return LastId("Item");
+	}
+
+	public int NewPerson(int type, string code)
+	{
+		new Person(Pos.Datasource).NewPerson(type, code, "Reyes", "Jo", "", code, DateTime.Today, "", "", "", "");
+		return LastId("Person");
 	}
 
 	public static List<object> Column(DataTable table, int column)

@@ -41,8 +41,7 @@ public class PersonTests
 	[Fact]
 	public void TimekeepingListsOpenThenClosedSessions()
 	{
-		person.NewPerson(1, "E10", "Cruz", "Ana", "", "Ana", DateTime.Today, "", "", "", "");
-		int clerk = db.LastId("Person");
+		int clerk = db.NewPerson(1, "E10");
 		DateTime login = DateTime.Today.AddHours(8);
 		Assert.True(person.Login(clerk, login, login, login, login));
 		int session = db.LastId("Timekeeping");

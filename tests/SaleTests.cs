@@ -20,24 +20,12 @@ public class SaleTests
 		sale = new Transaction(data);
 	}
 
-	int NewPerson(int type, string code)
-	{
-		new Person(data).NewPerson(type, code, "Cruz", "Ana", "", code, DateTime.Today, "", "", "", "");
-		return db.LastId("Person");
-	}
-
-	int NewItem(string code)
-	{
-		item.NewItem(0, code, code);
-		return db.LastId("Item");
-	}
-
 	[Fact]
 	public void SaleIsRecordedAndReadBack()
 	{
-		int soap = NewItem("S1");
-		int rice = NewItem("S2");
-		int clerk = NewPerson(1, "E11");
+		int soap = db.NewItem(0, "Soap");
+		int rice = db.NewItem(0, "Rice");
+		int clerk = db.NewPerson(1, "E11");
 		int invoice = sale.NewInvoice();
 
 		Assert.True(sale.NewTransaction(clerk, 0, 500, DateTime.Now, Database.Rows(
@@ -56,9 +44,9 @@ public class SaleTests
 	[Fact]
 	public void ReturnReplacesTheInvoiceAndRestocks()
 	{
-		int clerk = NewPerson(1, "E12");
-		int customer = NewPerson(2, "C12");
-		int soap = NewItem("R1");
+		int clerk = db.NewPerson(1, "E12");
+		int customer = db.NewPerson(2, "C12");
+		int soap = db.NewItem(0, "Salt");
 		item.SetQuantity(clerk, soap, 0, 10, "Count");
 		sale.NewTransaction(clerk, customer, 150, DateTime.Now, Database.Rows(new object[] {soap, 50, 3, 150, 0, 150}), 0);
 		int invoice = sale.LastTransactionId();
@@ -78,9 +66,9 @@ public class SaleTests
 	public void InvoicesStartAtOneAndDateWindowsIncludeTheWholeLastDay()
 	{
 		data.ExecSQL("TRUNCATE TransactionItem, Transaction RESTART IDENTITY");
-		int clerk = NewPerson(1, "E13");
+		int clerk = db.NewPerson(1, "E13");
 		Assert.Equal(1, sale.NewInvoice());
-		sale.NewTransaction(clerk, 0, 10, DateTime.Today.AddHours(23.5), Database.Rows(new object[] {NewItem("W1"), 10, 1, 10, 0, 10}), 0);
+		sale.NewTransaction(clerk, 0, 10, DateTime.Today.AddHours(23.5), Database.Rows(new object[] {db.NewItem(0, "Water"), 10, 1, 10, 0, 10}), 0);
 
 		Assert.Equal(1, sale.LastTransactionId());
 		Assert.Single(sale.LoadTransaction(clerk, DateTime.Today, DateTime.Today, false, 1).Rows);

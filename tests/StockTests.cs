@@ -19,24 +19,6 @@ public class StockTests
 		item = new Item(data);
 	}
 
-	int NewVendor(string name)
-	{
-		new Vendor(ref data).NewVendor(name.Substring(0, 3), name, "", 0);
-		return db.LastId("Vendor");
-	}
-
-	int NewItem(int vendorId, string name)
-	{
-		item.NewItem(vendorId, name.Substring(0, 3), name);
-		return db.LastId("Item");
-	}
-
-	int NewEmployee(string code)
-	{
-		new Person(data).NewPerson(1, code, "Reyes", "Jo", "", code, DateTime.Today, "", "", "", "");
-		return db.LastId("Person");
-	}
-
 	[Fact]
 	public void VendorsAreAddedUpdatedAndListed()
 	{
@@ -57,9 +39,9 @@ public class StockTests
 	[Fact]
 	public void ItemsKeepOneCurrentPrice()
 	{
-		int vendorId = NewVendor("Grocer");
-		int rice = NewItem(vendorId, "Rice");
-		int beans = NewItem(vendorId, "Bean's");
+		int vendorId = db.NewVendor("Grocer");
+		int rice = db.NewItem(vendorId, "Rice");
+		int beans = db.NewItem(vendorId, "Bean's");
 		Assert.True(item.UpdateItem(beans, "B2", "Beans"));
 		Assert.False(item.ItemValue(rice, 30, 40, 0, true));
 		Assert.True(item.ItemValue(rice, 30, 40, 0, false));
@@ -92,8 +74,8 @@ public class StockTests
 	[Fact]
 	public void StockChangesOnlyWithAnAuditRow()
 	{
-		int clerk = NewEmployee("E6");
-		int candles = NewItem(0, "Candles");
+		int clerk = db.NewPerson(1, "E6");
+		int candles = db.NewItem(0, "Candles");
 		Assert.Equal(0.0, item.QuantityOnHand(candles));
 		Assert.True(item.SetQuantity(clerk, candles, 0, 12.5, "Count"));
 		int reset = db.LastId("ResetInventory");
@@ -110,9 +92,9 @@ public class StockTests
 	[Fact]
 	public void PurchaseOrdersAreListedUntilDelivered()
 	{
-		int vendorId = NewVendor("Bakery");
-		int flour = NewItem(vendorId, "Flour");
-		int yeast = NewItem(vendorId, "Yeast");
+		int vendorId = db.NewVendor("Bakery");
+		int flour = db.NewItem(vendorId, "Flour");
+		int yeast = db.NewItem(vendorId, "Yeast");
 		PurchaseOrder order = new PurchaseOrder(data);
 		Assert.True(order.NewPO(3, vendorId, DateTime.Today, Database.Rows(new object[] {flour, "Flour", 10}, new object[] {yeast, "Yeast", 2.5})));
 		int po = db.LastId("PurchaseOrder");
@@ -129,10 +111,10 @@ public class StockTests
 	[Fact]
 	public void DeliveriesAddToStock()
 	{
-		int clerk = NewEmployee("E8");
-		int vendorId = NewVendor("Dairy");
-		int milk = NewItem(vendorId, "Milk");
-		int eggs = NewItem(vendorId, "Eggs");
+		int clerk = db.NewPerson(1, "E8");
+		int vendorId = db.NewVendor("Dairy");
+		int milk = db.NewItem(vendorId, "Milk");
+		int eggs = db.NewItem(vendorId, "Eggs");
 		item.SetQuantity(clerk, milk, 0, 2.5, "Count");
 		new PurchaseOrder(data).NewPO(clerk, vendorId, DateTime.Today, Database.Rows(new object[] {milk, "Milk", 1}, new object[] {eggs, "Eggs", 12}));
 		int po = db.LastId("PurchaseOrder");
