@@ -13,12 +13,16 @@ using Xunit.Sdk;
 /// </summary>
 public class Database
 {
-	public readonly POS.POS Pos = new POS.POS("pos.mdb");
+	public readonly POS.POS Pos;
 
 	public Database()
 	{
+		CloseMessageBoxes closer = new CloseMessageBoxes();
+		closer.Before(null);
+		Pos = new POS.POS("pos.mdb");
 		Pos.CreateTable();
 		Pos.CreateProcedure();
+		closer.After(null);
 	}
 
 	public int LastId(string table)
