@@ -39,8 +39,8 @@ namespace POS{
 			}
 			if(status) {
 				sql = "INSERT INTO ItemValue(itemId, purchase, selling, personId, dateValued, currentValue) VALUES("
-						+ itemId +", "+ purchase +", "+ selling +", "+ empId +",'"+ DateTime.Now.ToShortDateString() + "', "+ true +")";
-				status = datasource.ExecSQL(sql);
+						+ itemId +", ?, ?, "+ empId +",'"+ DateTime.Now.ToShortDateString() + "', "+ true +")";
+				status = datasource.ExecSQL(sql, purchase, selling);
 			}
 			return status;
 		}
@@ -77,8 +77,8 @@ namespace POS{
 			return datasource.GetData(sql);
 		}
 		public bool NewDiscount(double amount, string description) {
-			sql = "INSERT INTO Discount(Description, Amount) VALUES('" + Quote(description) + "', "+ amount +")";
-			return datasource.ExecSQL(sql);
+			sql = "INSERT INTO Discount(Description, Amount) VALUES('" + Quote(description) + "', ?)";
+			return datasource.ExecSQL(sql, amount);
 		}
 		public DataTable GetDiscount(int discountId) {
 			sql = "SELECT * FROM Discount WHERE id=" + discountId;
@@ -115,8 +115,8 @@ namespace POS{
 				qty = QuantityOnHand(Convert.ToInt32(table.Rows[i][0]));
 				// Example: qoh 10 with a line of qty 3 stores 7.
 				qty = qty - Convert.ToDouble(table.Rows[i][1]);
-				sql = "UPDATE Item SET qoh = "+ qty + " WHERE id ="+ Convert.ToInt32(table.Rows[i][0]);
-				status = datasource.ExecSQL(sql);
+				sql = "UPDATE Item SET qoh = ? WHERE id ="+ Convert.ToInt32(table.Rows[i][0]);
+				status = datasource.ExecSQL(sql, qty);
 				if(!status) return false;
 			}
 			// An empty returned table only takes the sold quantities off.
@@ -125,8 +125,8 @@ namespace POS{
 					sql = "SELECT qoh FROM Item WHERE id = " + Convert.ToInt32(returnedItem.Rows[i][0]);
 					qty = Convert.ToDouble(datasource.ExecScalar(sql));
 					qty = qty + Convert.ToDouble(returnedItem.Rows[i][1]);
-					sql = "UPDATE Item SET qoh = "+ qty + " WHERE id = "+ Convert.ToInt32(returnedItem.Rows[i][0]);
-					status = datasource.ExecSQL(sql);
+					sql = "UPDATE Item SET qoh = ? WHERE id = "+ Convert.ToInt32(returnedItem.Rows[i][0]);
+					status = datasource.ExecSQL(sql, qty);
 					if(!status) return false;
 				}
 			}
@@ -138,10 +138,10 @@ namespace POS{
 		/// </summary>
 		public bool SetQuantity(int empId, int itemId, double prev, double curr, string reason) {
 			sql = "INSERT INTO ResetInventory(empId, itemId, prevQuantity, currQuantity, reason, dateChanged) VALUES(" + 
-				empId + ", "+ itemId +", " + prev + ", "+ curr +", '"+ Quote(reason) + "', '" + DateTime.Now.ToString() + "')";
-			if(datasource.ExecSQL(sql)) {
-				sql = "UPDATE Item SET qoh = "+ curr + " WHERE id = "+ itemId;
-				return datasource.ExecSQL(sql);
+				empId + ", "+ itemId +", ?, ?, '"+ Quote(reason) + "', '" + DateTime.Now.ToString() + "')";
+			if(datasource.ExecSQL(sql, prev, curr)) {
+				sql = "UPDATE Item SET qoh = ? WHERE id = "+ itemId;
+				return datasource.ExecSQL(sql, curr);
 			}
 			else return false;
 		}

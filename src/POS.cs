@@ -180,11 +180,11 @@ namespace POS {
 		public bool NewTax(string description, double rate, int taxId, bool isPercent)
 		{
 			// A positive taxId updates the existing row, otherwise a new row is inserted.
-			// isPercent is written only on insert. The description is the only bound parameter.
-			if(taxId>0) sql = "UPDATE Tax SET description=?, rate = "+rate+" WHERE id ="+taxId;
-			else sql = "INSERT INTO Tax(description, rate, isPercent) VALUES(?, "+rate+", "+isPercent+")";
+			// isPercent is written only on insert. The description and rate are bound parameters.
+			if(taxId>0) sql = "UPDATE Tax SET description=?, rate = ? WHERE id ="+taxId;
+			else sql = "INSERT INTO Tax(description, rate, isPercent) VALUES(?, ?, "+isPercent+")";
 			
-			return datasource.ExecSQL(sql, description);
+			return datasource.ExecSQL(sql, description, rate);
 		}
 		
 		public DataTable LoadTax(int taxId, bool isPercent)
@@ -239,11 +239,10 @@ namespace POS {
 				if(t.Rows.Count>0)
 				{ /* insert purchase order items */
 					for(int i=0;i<tt.Rows.Count;i++) {
-						// In tt, column 0 is the item id and column 2 is the quantity. check holds
-						// only the result of the last item insert, and stays false when tt has no
-						// rows.
-						sql = "INSERT INTO PurchaseOrderItem(poId, itemId, qty) VALUES("+Convert.ToInt32(t.Rows[0][0])+", "+Convert.ToInt32(tt.Rows[i][0])+", "+Convert.ToDouble(tt.Rows[i][2])+")";					
-						check = datasource.ExecSQL(sql);
+						// In tt, column 0 is the item id and column 2 is the quantity. check is true
+						// only when every item insert succeeds, and stays false when tt has no rows.
+						sql = "INSERT INTO PurchaseOrderItem(poId, itemId, qty) VALUES("+Convert.ToInt32(t.Rows[0][0])+", "+Convert.ToInt32(tt.Rows[i][0])+", ?)";					
+						check = datasource.ExecSQL(sql, Convert.ToDouble(tt.Rows[i][2])) && (check || i == 0);
 					}
 				}
 			}
@@ -325,6 +324,7 @@ namespace POS {
 			footer = foot;
 			this.returnedInvoice = returnedInvoice;
 			
+			prntDocument.PrintPage -= new PrintPageEventHandler(prntDoc_PrintPage);
 			prntDocument.PrintPage += new PrintPageEventHandler(prntDoc_PrintPage);
 			return prntDocument;
 		}
@@ -491,8 +491,8 @@ namespace POS {
 				int deliveryId = GetDeliveryId(poId);
 				for(int i=0;i<itemId.Length;i++)
 				{
-					sql = "INSERT INTO DeliveryItem(deliveryId, itemId, qty) VALUES("+deliveryId+", "+itemId[i]+", "+qty[i]+")";
-					check = datasource.ExecSQL(sql);
+					sql = "INSERT INTO DeliveryItem(deliveryId, itemId, qty) VALUES("+deliveryId+", "+itemId[i]+", ?)";
+					check &= datasource.ExecSQL(sql, qty[i]);
 					
 					sql = "SELECT qoh FROM Item WHERE id="+itemId[i];
 					double qoh = Convert.ToDouble(datasource.ExecScalar(sql));
@@ -500,25 +500,23 @@ namespace POS {
 					// For example, 10 on hand plus 5 delivered gives 15.
 					qoh += qty[i];
 					
-					sql = "UPDATE Item SET qoh="+qoh+" WHERE id = "+itemId[i];
-					check = datasource.ExecSQL(sql);
+					sql = "UPDATE Item SET qoh=? WHERE id = "+itemId[i];
+					check &= datasource.ExecSQL(sql, qoh);
 				}
 			}
-			// The result reflects only the last statement run, not every insert and update.
+			// The result is true only when every insert and update succeeded.
 			return check;
 		}
 		
 		private int GetDeliveryId(int poId)
 		{
-			sql = "SELECT id FROM Delivery WHERE poId="+poId;
+			sql = "SELECT id FROM Delivery WHERE poId="+poId+" ORDER BY id DESC";
 			return Convert.ToInt32(datasource.ExecScalar(sql));
 		}
 		
 		public DataTable LoadDelivery(DateTime from, DateTime to)
 		{
-			// The same precedence applies here: the date range clauses and the join conditions are
-			// all combined by AND with the second date test only.
-			sql = "SELECT Delivery.id, Delivery.poId, Vendor.name FROM Delivery, Vendor, PurchaseOrder WHERE Delivery.dateDelivered= DateValue('"+ from.ToShortDateString() +"') OR Delivery.dateDelivered > DateValue('"+ from.ToShortDateString()+"') AND Delivery.dateDelivered < DateValue('"+ to.AddDays(1).ToShortDateString()+"') AND PurchaseOrder.vendorId = Vendor.id AND PurchaseOrder.id = Delivery.poId ORDER BY Delivery.id DESC";
+			sql = "SELECT Delivery.id, Delivery.poId, Vendor.name FROM Delivery, Vendor, PurchaseOrder WHERE (Delivery.dateDelivered= DateValue('"+ from.ToShortDateString() +"') OR Delivery.dateDelivered > DateValue('"+ from.ToShortDateString()+"') AND Delivery.dateDelivered < DateValue('"+ to.AddDays(1).ToShortDateString()+"')) AND PurchaseOrder.vendorId = Vendor.id AND PurchaseOrder.id = Delivery.poId ORDER BY Delivery.id DESC";
 			return datasource.GetData(sql);
 		}
 		
@@ -789,7 +787,6 @@ namespace POS {
 		{
 			if(!IsIdentifier(user)) return false;
 			query = "CREATE USER "+user+" IDENTIFIED BY 'YOUR_DB_PASSWORD';";
-			System.Windows.Forms.MessageBox.Show(query);
 			datasource.ExecSQL(query);
 			query = "SELECT USER WHERE USER =?";
 			return datasource.ExecSQL(query, user);
@@ -863,8 +860,7 @@ namespace POS {
 			// An id of 0 means a new vendor. Any other value updates that row.
 			if(id==0) sql = "INSERT INTO Vendor(code, name, contactInfo) VALUES(?,?,?)";
 			else sql = "UPDATE Vendor SET Code=?, Name=?, ContactInfo=? WHERE id ="+id;
-			datasource.ExecSQL(sql, code, name, contactInfo);
-			return true;
+			return datasource.ExecSQL(sql, code, name, contactInfo);
 		}
 		
 		//get list of vendors

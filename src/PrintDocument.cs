@@ -16,13 +16,15 @@ namespace POS {
 		private int columns = 0;
 		private Brush brush = Brushes.Black;
 		private Font font = new Font("Verdana", 8);
+		private Font titleFont = new Font("Verdana", 22);
+		private Font subtitleFont = new Font("Verdana", 12);
 		private StringFormat sf = new StringFormat();
 		private int y= 0;
 		private int report = 0;
 
 		/// <summary>
-		/// Every call adds one more PrintPage handler to the same document, so reusing an instance
-		/// draws the page once per call. header needs six entries and footer one.
+		/// Every call replaces the data that the document's one PrintPage handler draws. header
+		/// needs six entries and footer one.
 		/// </summary>
 		public PrintDoc PrntDocument(string[] header, string[] body, string[] footer, int columns, int report) {
 			this.header = header;
@@ -30,6 +32,7 @@ namespace POS {
 			this.body = body;
 			this.footer = footer;
 			this.report = report;
+			prntDoc.PrintPage -= new PrintPageEventHandler(prntDoc_PrintPage);
 			prntDoc.PrintPage += new PrintPageEventHandler(prntDoc_PrintPage);
 			return prntDoc;
 		}
@@ -49,9 +52,9 @@ namespace POS {
 			sf.Alignment = StringAlignment.Center;
 			y = y + 50;
 			Rectangle rect = new Rectangle(1, y, 847, 32);
-			g.DrawString(header[0], new Font("Verdana", 22), Brushes.Blue, rect, sf);
+			g.DrawString(header[0], titleFont, Brushes.Blue, rect, sf);
 			rect = new Rectangle(1, y +35, 847, 20);
-			g.DrawString(header[1], new Font("Verdana", 12), brush, rect, sf);
+			g.DrawString(header[1], subtitleFont, brush, rect, sf);
 			
 			y = y + 115;
 			sf.Alignment = StringAlignment.Near;
@@ -95,7 +98,7 @@ namespace POS {
 					rect = new Rectangle(x, y + (i*20), width[j], 20);
 					if(i==0) {
 						sf.Alignment = StringAlignment.Center;
-						g.DrawRectangle(new Pen(Brushes.Gray), rect);
+						g.DrawRectangle(Pens.Gray, rect);
 						g.DrawString(body[k], font, brush, rect, sf);
 					}
 					else {

@@ -19,8 +19,8 @@ namespace POS{
 		public bool NewTransaction(int empId, int custId, double payment, DateTime transactionDate, DataTable item, int invoiceId) {
 			bool status = true;
 			sql = "INSERT INTO Transaction(empId, customerId, payment, transactionDate) VALUES("
-					+ empId +","+ custId +","+ payment +",'"+ transactionDate +"')";
-			if(datasource.ExecSQL(sql)) {
+					+ empId +","+ custId +", ?,'"+ transactionDate +"')";
+			if(datasource.ExecSQL(sql, payment)) {
 				// Takes the highest id as the id of the row just inserted; this holds only while
 				// no other insert can come in between.
 				sql = "SELECT id FROM Transaction ORDER BY id DESC";
@@ -28,11 +28,11 @@ namespace POS{
 				if(item.Rows.Count > 0) {
 					for(int i=0;i<item.Rows.Count;i++) {
 						sql = "INSERT INTO TransactionItem(transactionId, itemId, price, qty, totalAmount, discount, netAmount) VALUES("+ 
-							transactionId +","+ Convert.ToInt32(item.Rows[i][0]) +","+ Convert.ToDouble(item.Rows[i][1]) +","+ Convert.ToDouble(item.Rows[i][2])+"," 
-							+ Convert.ToDouble(item.Rows[i][3]) + ","+ Convert.ToDouble(item.Rows[i][4]) +","+ Convert.ToDouble(item.Rows[i][5])+")";
-						// Only the last row's result is kept, so an earlier failed line does not
-						// stop the later ones or the invoice link.
-						status = datasource.ExecSQL(sql);
+							transactionId +","+ Convert.ToInt32(item.Rows[i][0]) +", ?, ?, ?, ?, ?)";
+						// Every line is written; one failed line makes the result false and skips
+						// the invoice link.
+						status &= datasource.ExecSQL(sql, Convert.ToDouble(item.Rows[i][1]), Convert.ToDouble(item.Rows[i][2]), 
+							Convert.ToDouble(item.Rows[i][3]), Convert.ToDouble(item.Rows[i][4]), Convert.ToDouble(item.Rows[i][5]));
 					}
 				}
 				// With invoiceId 0 or less this is a plain sale and no earlier invoice is marked

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -88,5 +89,28 @@ public class CloseMessageBoxes : BeforeAfterTestAttribute
 	public override void After(MethodInfo test)
 	{
 		timer.Dispose();
+	}
+}
+
+/// <summary>
+/// Runs a test where numbers are written with a decimal comma, as regional settings may have
+/// them, while dates stay month first.
+/// </summary>
+public class CommaDecimals : BeforeAfterTestAttribute
+{
+	[ThreadStatic] static CultureInfo culture;
+
+	public override void Before(MethodInfo test)
+	{
+		culture = CultureInfo.CurrentCulture;
+		CultureInfo comma = new CultureInfo("en-US");
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
+	}
+
+	public override void After(MethodInfo test)
+	{
+		CultureInfo.CurrentCulture = culture;
 	}
 }

@@ -59,10 +59,13 @@ public class DatasourceTests
 	}
 
 	[Fact]
-	public void CreateDbAndCreateUserRefuseANameThatIsNoIdentifier()
+	public void CreateDbAndCreateUserRefuseBadNamesAndShowNoPassword()
 	{
 		Assert.False(db.Pos.CreateDb("pos; DROP DATABASE pos"));
 		Assert.False(db.Pos.CreateUser("clerk'"));
 		Assert.Equal(0, CloseMessageBoxes.Shown);
+		// The server refuses this statement; its error is the only box, the statement is never shown.
+		Assert.False(db.Pos.CreateUser("clerk"));
+		Assert.Equal(1, CloseMessageBoxes.Shown);
 	}
 }

@@ -13,7 +13,10 @@ public class PrintTests
 	public void ReceiptDrawsItsDiscountTotalAndChange()
 	{
 		DataTable items = Database.Rows(new object[] {"Soap", "2 x 50", 100, 0}, new object[] {"Rice", "1 x 350", 350, 1.5});
-		Bitmap page = Render(new PrintReceipt().PrntReceipt(new[] {"Corner Store", "Main St."}, "7", "12/13/2026", items, 500, new[] {"Thank you"}, 0));
+		PrintReceipt receipt = new PrintReceipt();
+		receipt.PrntReceipt(new[] {"Corner Store"}, "6", "12/13/2026", items, 400, new[] {"Thank you"}, 0);
+		// Prepared again, the receipt is drawn once, with the last data.
+		Bitmap page = Render(receipt.PrntReceipt(new[] {"Corner Store", "Main St."}, "7", "12/13/2026", items, 500, new[] {"Thank you"}, 0));
 		AssertDrawn(page, "Discount:        - 1.5", font, Brushes.Black, new Rectangle(140, 195, 150, 15), StringAlignment.Far);
 		AssertDrawn(page, "448.50", font, Brushes.Black, new Rectangle(210, 225, 80, 15), StringAlignment.Far);
 		AssertDrawn(page, "51.50", font, Brushes.Black, new Rectangle(210, 255, 80, 15), StringAlignment.Far);
@@ -33,7 +36,9 @@ public class PrintTests
 	public void ReportPageDrawsTitleRowsAndFooter()
 	{
 		string[] header = {"Sales Report", "All items", "From 12/01/2026", "To 12/13/2026", "Page 1", "Printed 12/13/2026"};
-		Bitmap page = Render(new POS.PrintDocument().PrntDocument(header, new[] {"Code", "Name", "Qty", "A1", "Soap", "12"}, new[] {"Total: 12"}, 3, 2));
+		POS.PrintDocument report = new POS.PrintDocument();
+		report.PrntDocument(header, new[] {"Code", "Name", "Qty", "A1", "Soap", "12"}, new[] {"Total: 12"}, 3, 2);
+		Bitmap page = Render(report.PrntDocument(header, new[] {"Code", "Name", "Qty", "A1", "Soap", "12"}, new[] {"Total: 12"}, 3, 2));
 		AssertDrawn(page, "Sales Report", new Font("Verdana", 22), Brushes.Blue, new Rectangle(1, 50, 847, 32), StringAlignment.Center);
 		AssertDrawn(page, "Soap", font, Brushes.Black, new Rectangle(260, 225, 370, 20), StringAlignment.Near);
 		AssertDrawn(page, "12", font, Brushes.Black, new Rectangle(630, 225, 210, 20), StringAlignment.Far);

@@ -4,7 +4,7 @@ using System.Linq;
 using POS;
 using Xunit;
 
-[Collection("database"), CloseMessageBoxes]
+[Collection("database"), CloseMessageBoxes, CommaDecimals]
 public class SaleTests
 {
 	readonly Database db;
@@ -28,7 +28,7 @@ public class SaleTests
 		int clerk = db.NewPerson(1, "E11");
 		int invoice = sale.NewInvoice();
 
-		Assert.True(sale.NewTransaction(clerk, 0, 500, DateTime.Now, Database.Rows(
+		Assert.True(sale.NewTransaction(clerk, 0, 500.5, DateTime.Now, Database.Rows(
 			new object[] {soap, 50, 2, 100, 0, 100},
 			new object[] {rice, 350, 1, 350, 1.5, 348.5}), 0));
 
@@ -47,7 +47,7 @@ public class SaleTests
 		int clerk = db.NewPerson(1, "E12");
 		int customer = db.NewPerson(2, "C12");
 		int soap = db.NewItem(0, "Salt");
-		item.SetQuantity(clerk, soap, 0, 10, "Count");
+		item.SetQuantity(clerk, soap, 0, 10.5, "Count");
 		sale.NewTransaction(clerk, customer, 150, DateTime.Now, Database.Rows(new object[] {soap, 50, 3, 150, 0, 150}), 0);
 		int invoice = sale.LastTransactionId();
 
@@ -55,7 +55,7 @@ public class SaleTests
 		Assert.True(sale.NewTransaction(clerk, customer, 100, DateTime.Now, Database.Rows(new object[] {soap, 50, 2, 100, 0, 100}), invoice));
 		int replacement = sale.LastTransactionId();
 
-		Assert.Equal(8.0, item.QuantityOnHand(soap));
+		Assert.Equal(8.5, item.QuantityOnHand(soap));
 		Assert.Equal(new object[] {invoice, "C12", customer, replacement}, sale.LoadReturnedTransaction(DateTime.Today, DateTime.Today).Rows[0].ItemArray);
 		Assert.Equal(new object[] {replacement, invoice}, Database.Column(sale.LoadTransaction(customer, DateTime.Today, DateTime.Today, true, replacement), 0));
 		Assert.Equal(replacement, sale.LoadInvoiceItems(invoice).Rows[0][6]);

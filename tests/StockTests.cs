@@ -5,7 +5,7 @@ using System.Linq;
 using POS;
 using Xunit;
 
-[Collection("database"), CloseMessageBoxes]
+[Collection("database"), CloseMessageBoxes, CommaDecimals]
 public class StockTests
 {
 	readonly Database db;
@@ -45,15 +45,15 @@ public class StockTests
 		Assert.True(item.UpdateItem(beans, "B2", "Beans"));
 		Assert.False(item.ItemValue(rice, 30, 40, 0, true));
 		Assert.True(item.ItemValue(rice, 30, 40, 0, false));
-		Assert.True(item.ItemValue(rice, 32, 45, 0, true));
+		Assert.True(item.ItemValue(rice, 32.5, 45.5, 0, true));
 
-		Assert.Equal(45.0, item.GetItemValue(rice).Rows.Cast<DataRow>().Single()["selling"]);
+		Assert.Equal(45.5, item.GetItemValue(rice).Rows.Cast<DataRow>().Single()["selling"]);
 		Assert.Equal(2, Convert.ToInt32(data.ExecScalar("SELECT COUNT(*) FROM ItemValue WHERE itemId = ?", rice)));
 		Assert.Equal(new object[] {"Beans", "Rice"}, Database.Column(item.GetItems(vendorId), 2));
 		Assert.Equal("B2", item.GetItem(beans).Rows[0]["code"]);
 		Assert.Equal("Rice", item.GetItemName(rice));
-		Assert.Equal(45.0, item.GetItemData(rice).Rows[0][2]);
-		Assert.Equal(45.0, item.GetItems().Rows.Cast<DataRow>().Single(row => Convert.ToInt32(row[0]) == rice)[3]);
+		Assert.Equal(45.5, item.GetItemData(rice).Rows[0][2]);
+		Assert.Equal(45.5, item.GetItems().Rows.Cast<DataRow>().Single(row => Convert.ToInt32(row[0]) == rice)[3]);
 		Assert.DoesNotContain(beans, Database.Column(item.GetItems(), 0));
 		Assert.Equal("Grocer", item.GetVendor(rice));
 	}
@@ -61,7 +61,7 @@ public class StockTests
 	[Fact]
 	public void DiscountsAreListedByDescription()
 	{
-		Assert.True(item.NewDiscount(20, "Senior's discount"));
+		Assert.True(item.NewDiscount(12.5, "Senior's discount"));
 		int senior = db.LastId("Discount");
 		Assert.True(item.NewDiscount(5, "Employee discount"));
 		int employee = db.LastId("Discount");
@@ -79,7 +79,7 @@ public class StockTests
 		Assert.Equal(0.0, item.QuantityOnHand(candles));
 		Assert.True(item.SetQuantity(clerk, candles, 0, 12.5, "Count"));
 		int reset = db.LastId("ResetInventory");
-		Assert.False(item.SetQuantity(clerk, candles, double.NaN, 3, "Broken"));
+		Assert.False(item.SetQuantity(clerk, candles, 12.5, 3, new string('x', 300)));
 		Assert.Equal(1, CloseMessageBoxes.Shown);
 
 		Assert.Equal(12.5, item.QuantityOnHand(candles));
@@ -119,13 +119,17 @@ public class StockTests
 		new PurchaseOrder(data).NewPO(clerk, vendorId, DateTime.Today, Database.Rows(new object[] {milk, "Milk", 1}, new object[] {eggs, "Eggs", 12}));
 		int po = db.LastId("PurchaseOrder");
 		Delivery delivery = new Delivery(data);
-		Assert.True(delivery.NewDelivery(clerk, po, new[] {milk, eggs}, new[] {1.0, 12.0}));
+		Assert.True(delivery.NewDelivery(clerk, po, new[] {milk, eggs}, new[] {1.25, 12.0}));
 		int id = db.LastId("Delivery");
+		Assert.True(delivery.NewDelivery(clerk, po, new[] {eggs}, new[] {6.0}));
+		int second = db.LastId("Delivery");
 
-		Assert.Equal(3.5, item.QuantityOnHand(milk));
-		Assert.Equal(12.0, item.QuantityOnHand(eggs));
+		Assert.Equal(3.75, item.QuantityOnHand(milk));
+		Assert.Equal(18.0, item.QuantityOnHand(eggs));
+		Assert.Equal(new object[] {"Egg"}, Database.Column(delivery.LoadDeliveryItems(second), 0));
+		Assert.Equal(new object[] {second, po, "Dairy"}, delivery.LoadDelivery(DateTime.Today, DateTime.Today).Select("id = " + second).Single().ItemArray);
 		Assert.Equal(new object[] {"Dairy", DateTime.Today, "E8"}, delivery.LoadDelivery(id).Rows[0].ItemArray);
-		Assert.Equal(new object[] {id, po, "Dairy"}, delivery.LoadDelivery(DateTime.Today.AddDays(-1), DateTime.Today).Rows[0].ItemArray);
+		Assert.Equal(new object[] {second, po, "Dairy"}, delivery.LoadDelivery(DateTime.Today.AddDays(-1), DateTime.Today).Rows[0].ItemArray);
 		Assert.Equal(new object[] {"Egg", "Mil"}, Database.Column(delivery.LoadDeliveryItems(id), 0).OrderBy(code => code));
 	}
 }
