@@ -238,11 +238,12 @@ namespace POS {
 				
 				if(t.Rows.Count>0)
 				{ /* insert purchase order items */
+					check = tt.Rows.Count > 0;
 					for(int i=0;i<tt.Rows.Count;i++) {
 						// In tt, column 0 is the item id and column 2 is the quantity. check is true
 						// only when every item insert succeeds, and stays false when tt has no rows.
 						sql = "INSERT INTO PurchaseOrderItem(poId, itemId, qty) VALUES("+Convert.ToInt32(t.Rows[0][0])+", "+Convert.ToInt32(tt.Rows[i][0])+", ?)";					
-						check = datasource.ExecSQL(sql, Convert.ToDouble(tt.Rows[i][2])) && (check || i == 0);
+						check &= datasource.ExecSQL(sql, Convert.ToDouble(tt.Rows[i][2]));
 					}
 				}
 			}

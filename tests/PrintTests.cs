@@ -36,9 +36,10 @@ public class PrintTests
 	public void ReportPageDrawsTitleRowsAndFooter()
 	{
 		string[] header = {"Sales Report", "All items", "From 12/01/2026", "To 12/13/2026", "Page 1", "Printed 12/13/2026"};
+		string[] body = {"Code", "Name", "Qty", "A1", "Soap", "12"};
 		POS.PrintDocument report = new POS.PrintDocument();
-		report.PrntDocument(header, new[] {"Code", "Name", "Qty", "A1", "Soap", "12"}, new[] {"Total: 12"}, 3, 2);
-		Bitmap page = Render(report.PrntDocument(header, new[] {"Code", "Name", "Qty", "A1", "Soap", "12"}, new[] {"Total: 12"}, 3, 2));
+		report.PrntDocument(header, body, new[] {"Total: 12"}, 3, 2);
+		Bitmap page = Render(report.PrntDocument(header, body, new[] {"Total: 12"}, 3, 2));
 		AssertDrawn(page, "Sales Report", new Font("Verdana", 22), Brushes.Blue, new Rectangle(1, 50, 847, 32), StringAlignment.Center);
 		AssertDrawn(page, "Soap", font, Brushes.Black, new Rectangle(260, 225, 370, 20), StringAlignment.Near);
 		AssertDrawn(page, "12", font, Brushes.Black, new Rectangle(630, 225, 210, 20), StringAlignment.Far);
