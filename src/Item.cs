@@ -150,7 +150,7 @@ namespace POS{
 		/// </summary>
 		public DataTable LoadResets(DateTime from, DateTime to) {
 			sql = "SELECT Item.code, Item.name, ResetInventory.id FROM Item, ResetInventory WHERE Item.id = ResetInventory.itemId AND (dateChanged = DateValue('" +
-				from.ToShortDateString() +"') OR dateChanged > DateValue('" + from.ToShortDateString() +"')) AND dateChanged < DaTeValue('" +
+				from.ToShortDateString() +"') OR dateChanged > DateValue('" + from.ToShortDateString() +"')) AND dateChanged < DateValue('" +
 				to.AddDays(1).ToShortDateString() +"')";
 			return datasource.GetData(sql);
 		}

@@ -23,8 +23,8 @@ namespace POS {
 		{
 			DataTable dt = new DataTable();
 			try {
-				OdbcDataAdapter dataAdapater = new OdbcDataAdapter(sql, odbcConn);
-				dataAdapater.Fill(dt);
+				OdbcDataAdapter dataAdapter = new OdbcDataAdapter(sql, odbcConn);
+				dataAdapter.Fill(dt);
 			} catch(Exception ex) {
 				System.Windows.Forms.MessageBox.Show(ex.Message+"\n \nContact support@pos-helpdesk.example to correct this error.", "POS 2 - Connection");
 			}				
@@ -36,9 +36,9 @@ namespace POS {
 		{
 			DataTable dt = new DataTable();
 			try {
-				OdbcDataAdapter dataAdapater = new OdbcDataAdapter(sql, odbcConn);
-				AddParameters(dataAdapater.SelectCommand, parameters);
-				dataAdapater.Fill(dt);
+				OdbcDataAdapter dataAdapter = new OdbcDataAdapter(sql, odbcConn);
+				AddParameters(dataAdapter.SelectCommand, parameters);
+				dataAdapter.Fill(dt);
 			} catch(Exception ex) {
 				System.Windows.Forms.MessageBox.Show(ex.Message+"\n \nContact support@pos-helpdesk.example to correct this error.", "POS 2 - Connection");
 			}				
