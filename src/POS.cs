@@ -137,8 +137,7 @@ namespace POS {
 		private void OpenConnection(ref string dbq)
 		{
 			// The Access ODBC driver reads the database file path from DBQ.
-			string s = "DRIVER={Microsoft Access Driver (*.mdb)};DBQ=" + dbq + ";PWD=YOUR_DB_PASSWORD;";			
-			odbcConn.ConnectionString = s;			
+			odbcConn.ConnectionString = "DRIVER={Microsoft Access Driver (*.mdb)};DBQ=" + dbq + ";PWD=YOUR_DB_PASSWORD;";			
 			try {
 				odbcConn.Open();
 				isConnected = true;
@@ -155,7 +154,7 @@ namespace POS {
 				// ODBC binds parameters by position to the ? markers in the statement, so the "@p"
 				// names are ignored and the arguments must be passed in the same order as the
 				// markers. A null argument is sent as an empty string.
-				command.Parameters.AddWithValue("@p"+i, parameters[i] ?? (object)string.Empty);
+				command.Parameters.AddWithValue("@p"+i, parameters[i] ?? string.Empty);
 			}
 		}
 		#endregion		
@@ -578,10 +577,9 @@ namespace POS {
 			d= Math.Round(d,2);
 			s = d.ToString();
 			
-			string[] ss = new string[2];
 			if(!s.Contains(".")) s+=".00";
 			
-			ss = s.Split(".".ToCharArray());
+			string[] ss = s.Split(".".ToCharArray());
 
 			if(ss[1].Length==1) ss[1] = ss[1].PadRight(2,'0');
 			
@@ -622,9 +620,7 @@ namespace POS {
 		/// </summary>
 		public string Comma2(string ss)
 		{						
-			string []s = new string[2];
-			string comma = string.Empty;
-			s = ss.Split(".".ToCharArray());
+			string[] s = ss.Split(".".ToCharArray());
 			ss =s[0];
 			int leftOver = ss.Length%3;
 			int times= ss.Length/3;
@@ -632,8 +628,7 @@ namespace POS {
 			if(times!=0) {
 				for(int i=0;i<times;i++)
 				{								
-					comma = ss.Insert(leftOver+i*5, ", ");
-					ss = comma;
+					ss = ss.Insert(leftOver+i*5, ", ");
 				}
 				if(leftOver==0) ss = ss.Remove(0,2);
 			}
