@@ -220,11 +220,11 @@ namespace POS {
 	{
 		private Datasource datasource;
 		private string sql = string.Empty;
-		DataTable t = null;
+		DataTable orderIds = null;
 		
 		public PurchaseOrder(Datasource datasource) {this.datasource = datasource;}
 		
-		public bool NewPO(int empId, int vendorId, DateTime poDate, DataTable tt)
+		public bool NewPO(int empId, int vendorId, DateTime poDate, DataTable items)
 		{
 			bool check = false;			
 			/* insert purchase order */
@@ -233,16 +233,16 @@ namespace POS {
 				// The highest id for this vendor is taken as the order just inserted. Row 0 is
 				// that id because of the descending sort.
 				sql = "SELECT id FROM PurchaseOrder WHERE vendorId="+vendorId+" ORDER BY id DESC";
-				t = datasource.GetData(sql);
+				orderIds = datasource.GetData(sql);
 				
-				if(t.Rows.Count>0)
+				if(orderIds.Rows.Count>0)
 				{ /* insert purchase order items */
-					check = tt.Rows.Count > 0;
-					for(int i=0;i<tt.Rows.Count;i++) {
-						// In tt, column 0 is the item id and column 2 is the quantity. check is true
-						// only when every item insert succeeds, and stays false when tt has no rows.
-						sql = "INSERT INTO PurchaseOrderItem(poId, itemId, qty) VALUES("+Convert.ToInt32(t.Rows[0][0])+", "+Convert.ToInt32(tt.Rows[i][0])+", ?)";					
-						check &= datasource.ExecSQL(sql, Convert.ToDouble(tt.Rows[i][2]));
+					check = items.Rows.Count > 0;
+					for(int i=0;i<items.Rows.Count;i++) {
+						// In items, column 0 is the item id and column 2 is the quantity. check is true
+						// only when every item insert succeeds, and stays false when items has no rows.
+						sql = "INSERT INTO PurchaseOrderItem(poId, itemId, qty) VALUES("+Convert.ToInt32(orderIds.Rows[0][0])+", "+Convert.ToInt32(items.Rows[i][0])+", ?)";					
+						check &= datasource.ExecSQL(sql, Convert.ToDouble(items.Rows[i][2]));
 					}
 				}
 			}
@@ -290,7 +290,7 @@ namespace POS {
 	
 	public class PrintReceipt
 	{
-		Utility u = new Utility();
+		Utility utility = new Utility();
 		PrintDoc prntDocument = new PrintDoc();
 		string[] header = null;
 		string invoice = string.Empty;
@@ -299,7 +299,7 @@ namespace POS {
 		double cash = 0.00;
 		string[] footer = null;
 		
-		Brush b = Brushes.Black;
+		Brush brush = Brushes.Black;
 		Rectangle[] r = null;
 		StringFormat stringFormat = new StringFormat();
 		Font font = new Font("Verdana",8);
@@ -353,22 +353,22 @@ namespace POS {
        	{
        		y+=15;
        		r[i] = new Rectangle(15,y,300,17);
-       		printImage.DrawString(header[i], font, b, r[i], stringFormat);       		
+       		printImage.DrawString(header[i], font, brush, r[i], stringFormat);       		
        	}
        	
        	stringFormat.Alignment = StringAlignment.Near;
 			
 			y+=30;
-			printImage.DrawString(date, font, b, 15, y, stringFormat);
+			printImage.DrawString(date, font, brush, 15, y, stringFormat);
 			y+=15;
-       	printImage.DrawString("Sales Invoice Number: 2011-"+ invoice, font, b, 15, y, stringFormat);
+       	printImage.DrawString("Sales Invoice Number: 2011-"+ invoice, font, brush, 15, y, stringFormat);
 			// The return/exchange lines are printed only when a referenced invoice number is
 			// given.
 			if(returnedInvoice > 0)
        	{
        		y+=20;
-       		printImage.DrawString("Return / Exchange Transaction", font, b, 15, y, stringFormat);
-       		printImage.DrawString("Reference Invoice Number: 2011-"+returnedInvoice, font, b, 15, y+15, stringFormat);
+       		printImage.DrawString("Return / Exchange Transaction", font, brush, 15, y, stringFormat);
+       		printImage.DrawString("Reference Invoice Number: 2011-"+returnedInvoice, font, brush, 15, y+15, stringFormat);
        		y+=20;
        	}
        }
@@ -387,22 +387,22 @@ namespace POS {
        		{
        			k = i*3+j;       			
        			r[k] = new Rectangle(15, y, 200, 15);       			
-       			printImage.DrawString(Convert.ToString(item.Rows[i][0]), font, b, r[k], stringFormat);
+       			printImage.DrawString(Convert.ToString(item.Rows[i][0]), font, brush, r[k], stringFormat);
        			r[k] = new Rectangle(70, y+15,100,15);
-       			printImage.DrawString(Convert.ToString(item.Rows[i][1]), font, b, r[k], stringFormat);
+       			printImage.DrawString(Convert.ToString(item.Rows[i][1]), font, brush, r[k], stringFormat);
        			
        			stringFormat.Alignment = StringAlignment.Far;
        			r[k] = new Rectangle(210, y+15, 80, 15);
-       			printImage.DrawString(Convert.ToString(item.Rows[i][2]), font, b, r[k], stringFormat);
+       			printImage.DrawString(Convert.ToString(item.Rows[i][2]), font, brush, r[k], stringFormat);
        			stringFormat.Alignment = StringAlignment.Near;
        			r[k] = new Rectangle(140, y+30, 150, 15);
        			// Column 3 holds the row discount. It is printed and subtracted only on pass 3, so
        			// each discount is taken off the total once.
-       			if(u.ToDouble(item.Rows[i][3]) > 0 && j == 3)
+       			if(utility.ToDouble(item.Rows[i][3]) > 0 && j == 3)
        			{
        				discountExist = true;
        				stringFormat.Alignment = StringAlignment.Far; 
-       				printImage.DrawString("Discount:        - "+Convert.ToString(item.Rows[i][3]), font, b, r[k], stringFormat);
+       				printImage.DrawString("Discount:        - "+Convert.ToString(item.Rows[i][3]), font, brush, r[k], stringFormat);
        				stringFormat.Alignment = StringAlignment.Near;
        				
        				beforeDiscount-=Convert.ToDouble(item.Rows[i][3]);
@@ -432,25 +432,25 @@ namespace POS {
        		// Amounts are right-aligned in the 210–290 band, and their labels are drawn at fixed x
        		// positions just to its left.
        		r[i] = new Rectangle(210, i*15+y, 80, 15);
-       		if(i==0) printImage.DrawString("TOTAL:", font, b, 167, i*15+y);
-       		if(i==1) printImage.DrawString("CASH:", font, b, 172, i*15+y);
-       		if(i==2) printImage.DrawString("CHANGE:",font, b, 155, i*15+y);
+       		if(i==0) printImage.DrawString("TOTAL:", font, brush, 167, i*15+y);
+       		if(i==1) printImage.DrawString("CASH:", font, brush, 172, i*15+y);
+       		if(i==2) printImage.DrawString("CHANGE:",font, brush, 155, i*15+y);
        	}
-       	printImage.DrawString(u.Comma(Convert.ToString(beforeDiscount)), font, b, r[0], stringFormat);
-       	printImage.DrawString(u.Comma(Convert.ToString(cash)), font, b, r[1], stringFormat);
+       	printImage.DrawString(utility.Comma(Convert.ToString(beforeDiscount)), font, brush, r[0], stringFormat);
+       	printImage.DrawString(utility.Comma(Convert.ToString(cash)), font, brush, r[1], stringFormat);
        	// Change is cash tendered minus the discounted total. For example, cash 500 against a
        	// total of 448.50 gives 51.50.
        	double change = cash-beforeDiscount;
-       	printImage.DrawString(u.Comma(Convert.ToString(change)), font, b, r[2], stringFormat);
+       	printImage.DrawString(utility.Comma(Convert.ToString(change)), font, brush, r[2], stringFormat);
        	
        	y +=20;
 			//VAT
 			double vSales = beforeDiscount/1.12;
 			double vat = beforeDiscount - vSales;
 			stringFormat.Alignment = StringAlignment.Near;
-			printImage.DrawString("VATABLE SALES: "+u.Comma(vSales.ToString()), font, b, 15, y+40, stringFormat);
-			printImage.DrawString("12% VAT: "+u.Comma (vat.ToString()), font, b, 15, y+60, stringFormat);
-			printImage.DrawString("AMOUNT DUE: "+u.Comma (beforeDiscount.ToString()), font, b, 15, y+80, stringFormat);
+			printImage.DrawString("VATABLE SALES: "+utility.Comma(vSales.ToString()), font, brush, 15, y+40, stringFormat);
+			printImage.DrawString("12% VAT: "+utility.Comma (vat.ToString()), font, brush, 15, y+60, stringFormat);
+			printImage.DrawString("AMOUNT DUE: "+utility.Comma (beforeDiscount.ToString()), font, brush, 15, y+80, stringFormat);
 			y+=80;
 		}
        
@@ -462,7 +462,7 @@ namespace POS {
        	for(int i=0;i<footer.Length;i++)
        	{
        		r[i] = new Rectangle(5,y,300,17);
-       		printImage.DrawString(footer[i], font, b, r[i], stringFormat);
+       		printImage.DrawString(footer[i], font, brush, r[i], stringFormat);
        		y+=15;
        	}
        }

@@ -8,7 +8,7 @@ namespace POS {
 	/// right-aligned data rows, then one footer line.
 	/// </summary>
 	public class PrintDocument {
-		private Utility u = new Utility();
+		private Utility utility = new Utility();
 		private PrintDoc prntDoc = new PrintDoc();
 		private string[] header = null;
 		private string[] body = null;
